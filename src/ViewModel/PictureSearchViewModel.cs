@@ -6,15 +6,15 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
-using Landeno.PlugInComponents.Model;
-using Landeno.PlugInComponents.Translations;
-using Landeno.PlugIns.Backend.ArticleDetails;
-using Landeno.PlugIns.Gold.Offline.Controller;
-using Landeno.PlugIns.Gold.Offline.DataAccess;
-using Landeno.PlugIns.Gold.Offline.Model;
-using Landeno.PlugIns.Models;
+using Dial.PlugInComponents.Model;
+using Dial.PlugInComponents.Translations;
+using Dial.PlugIns.Backend.ArticleDetails;
+using Dial.PlugIns.Gold.Offline.Controller;
+using Dial.PlugIns.Gold.Offline.DataAccess;
+using Dial.PlugIns.Gold.Offline.Model;
+using Dial.PlugIns.Models;
 
-namespace Landeno.PlugIns.Gold.Offline.ViewModel
+namespace Dial.PlugIns.Gold.Offline.ViewModel
 {
     /// <summary>
     /// Drives the two-level picture search. _level is 1 or 2 while tiles are shown and 3 while an

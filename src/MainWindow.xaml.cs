@@ -1,0 +1,34 @@
+using System.Windows;
+using System.Windows.Controls;
+using Dial.PlugIns.Gold.Offline.ViewModel;
+
+namespace Dial.PlugIns.Gold.Offline
+{
+    /// <summary>
+    /// The main window. The pickers hand a choice to their commands only when it is the user's,
+    /// not when the view model sets the selection.
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+
+        private void DatabasePicker_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (DatabasePicker.IsDropDownOpen || DatabasePicker.IsKeyboardFocusWithin)
+            {
+                ((MainContentViewModel)DataContext).DatabaseSelectionChangedCommand?.Execute(DatabasePicker.SelectedItem);
+            }
+        }
+
+        private void RegionPicker_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (RegionPicker.IsDropDownOpen || RegionPicker.IsKeyboardFocusWithin)
+            {
+                ((MainContentViewModel)DataContext).RegionSelectionChangedCommand?.Execute(RegionPicker.SelectedItem);
+            }
+        }
+    }
+}

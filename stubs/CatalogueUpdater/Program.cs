@@ -1,0 +1,31 @@
+// Stand-in for the maker's catalogue updater program: it reads the update XML it is given with
+// -xml and reports what it would update, without downloading anything.
+using System;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace CatalogueUpdater
+{
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            var index = Array.IndexOf(args, "-xml");
+            if (index < 0 || index + 1 >= args.Length)
+            {
+                Console.Error.WriteLine("Usage: CatalogueUpdater -xml <update information file>");
+                return 2;
+            }
+
+            var information = XDocument.Load(args[index + 1]).Root;
+            Console.WriteLine($"Update information: {(string)information.Element("CatalogueUpdateInformationUrl")}");
+            foreach (var database in information.Elements("DatabaseUpdateInformation"))
+            {
+                Console.WriteLine($"Would update {(string)database.Element("UpdateLabel")}: {(string)database.Element("DatabasePath")}" +
+                    $" from {(string)database.Element("CatalogueDatabaseUpdateIndexUrl")} via {(string)database.Element("UpdateFolderPath")}");
+            }
+            Console.WriteLine($"Then restart: {(string)information.Element("CatalogueExecutablePath")} {(string)information.Element("CatalogueStartupArguments")}");
+            return 0;
+        }
+    }
+}
