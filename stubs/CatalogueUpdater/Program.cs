@@ -25,6 +25,8 @@ namespace CatalogueUpdater
                     $" from {(string)database.Element("CatalogueDatabaseUpdateIndexUrl")} via {(string)database.Element("UpdateFolderPath")}");
             }
             Console.WriteLine($"Then restart: {(string)information.Element("CatalogueExecutablePath")} {(string)information.Element("CatalogueStartupArguments")}");
+            Console.WriteLine("Press Enter to close.");
+            Console.ReadLine();
             return 0;
         }
     }

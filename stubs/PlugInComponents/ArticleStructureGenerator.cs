@@ -27,24 +27,27 @@ namespace Dial.PlugInComponents
             _searchTablePath = searchTablePath;
         }
 
-        /// <summary>Reads the search table on the calling thread when synchronous, else on a worker.</summary>
+        /// <summary>
+        /// Loads the search table, throwing when it can't be read, and builds the structure on the
+        /// calling thread when synchronous, else on a worker.
+        /// </summary>
         public void ReadArticles(bool synchronous)
         {
+            var root = XDocument.Load(_searchTablePath).Root;
             if (synchronous)
-                Read();
+                Read(root);
             else
-                Task.Run(() => Read());
+                Task.Run(() => Read(root));
         }
 
-        private void Read()
+        private void Read(XElement root)
         {
-            var root = XDocument.Load(_searchTablePath).Root;
             var database = new Database { Label = (string)root.Attribute("Label") };
 
             foreach (var element in root.Elements("Region"))
             {
                 var id = (int)element.Attribute("Id");
-                Regions[id] = new Region { NodeId = id, Name = (string)element.Attribute("Name") };
+                Regions[id] = new Region { Name = (string)element.Attribute("Name") };
             }
 
             var groupElements = new Dictionary<int, KeyValuePair<string, GroupElement>>();
@@ -108,11 +111,7 @@ namespace Dial.PlugInComponents
             foreach (var equipmentElement in element.Elements("Equipment"))
             {
                 var equipment = new Equipment { SortNo = (int?)equipmentElement.Attribute("SortNo") ?? 0 };
-                equipment.Lamps.AddRange(equipmentElement.Elements("Lamp").Select(l => new Lamp
-                {
-                    Name = (string)l.Attribute("Name"),
-                    ColorTemperature = (string)l.Attribute("ColorTemperature")
-                }));
+                equipment.Lamps.AddRange(equipmentElement.Elements("Lamp").Select(l => new Lamp { ColorTemperature = (string)l.Attribute("ColorTemperature") }));
                 article.Equipments.Add(equipment);
             }
             foreach (var info in element.Elements("Info"))

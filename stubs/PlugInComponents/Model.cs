@@ -54,13 +54,11 @@ namespace Dial.PlugInComponents.Model
 
     public class Lamp
     {
-        public string Name { get; set; }
         public string ColorTemperature { get; set; }
     }
 
     public class Region
     {
-        public int NodeId { get; set; }
         public string Name { get; set; }
         public List<Article> UsedInArticles { get; } = new List<Article>();
     }

@@ -7,7 +7,6 @@ namespace Structure
 {
     public class File
     {
-        public int NodeId { get; set; }
         public string Name { get; set; }
         public byte[] BinaryContent { get; set; }
     }
@@ -15,7 +14,6 @@ namespace Structure
     /// <summary>The full luminaire of an article.</summary>
     public class Article
     {
-        public int NodeId { get; set; }
         public string Name { get; set; }
         public string Number { get; set; }
         public string Description { get; set; }

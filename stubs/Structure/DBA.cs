@@ -98,7 +98,6 @@ namespace Structure
             var ldc = (int?)element.Attribute("Ldc") ?? 0;
             var article = new Article
             {
-                NodeId = nodeId,
                 Name = (string)element.Attribute("Name"),
                 Number = (string)element.Attribute("Number"),
                 Description = (string)element.Attribute("Description"),
@@ -143,7 +142,6 @@ namespace Structure
 
             var file = new File
             {
-                NodeId = nodeId,
                 Name = Path.GetFileName(relativePath),
                 BinaryContent = System.IO.File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(_dbFilePath), relativePath))
             };
