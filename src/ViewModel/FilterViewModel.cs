@@ -30,6 +30,7 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         private readonly DatabaseAccess _databaseAccess;
         private readonly RegionController _regionController;
         private List<Article> _articles;
+        private List<DataGridViewArticle> _rows;
         private Dictionary<string, List<FilterOption>> _filters;
 
         /// <summary>The choosable values by specification name.</summary>
@@ -81,8 +82,8 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         public void InitializeFilterViewModel(List<Article> articles)
         {
             _articles = articles;
-            var rows = articles.Select(a => new DataGridViewArticle(a)).ToList();
-            Filters = Specifications.ToDictionary(s => s.Key, s => rows.Select(s.Value.Value)
+            _rows = articles.Select(a => new DataGridViewArticle(a)).ToList();
+            Filters = Specifications.ToDictionary(s => s.Key, s => _rows.Select(s.Value.Value)
                 .Where(v => v != null && v.ToString() != "0")
                 .Distinct()
                 .OrderBy(v => v)
@@ -116,12 +117,9 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
 
         private void ApplyFilters()
         {
-            var result = _articles.Where(article =>
-            {
-                var row = new DataGridViewArticle(article);
-                return Filters.All(filter => !filter.Value.Any(o => o.IsSelected)
-                                             || filter.Value.Any(o => o.IsSelected && o.Value.Equals(Specifications[filter.Key].Value(row))));
-            }).ToList();
+            // _rows[i] is the grid row of _articles[i].
+            var result = _articles.Where((article, i) => Filters.All(filter => !filter.Value.Any(o => o.IsSelected)
+                || filter.Value.Any(o => o.IsSelected && o.Value.Equals(Specifications[filter.Key].Value(_rows[i]))))).ToList();
             InvokeShowResult(result);
         }
 
