@@ -84,7 +84,8 @@ namespace Dial.PlugIns.Gold.Offline
         {
             Settings.Default.WindowWidth = window.RestoreBounds.Width;
             Settings.Default.WindowHeight = window.RestoreBounds.Height;
-            Settings.Default.WindowState = window.WindowState.ToString();
+            // A window closed while minimised opens as a normal one.
+            Settings.Default.WindowState = (window.WindowState == WindowState.Minimized ? WindowState.Normal : window.WindowState).ToString();
             Settings.Default.Save();
         }
     }

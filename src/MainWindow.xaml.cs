@@ -17,9 +17,11 @@ namespace Dial.PlugIns.Gold.Offline
 
         private void DatabasePicker_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (DatabasePicker.IsDropDownOpen || DatabasePicker.IsKeyboardFocusWithin)
+            // Before the first catalogue is read there is no data access to hand the choice to.
+            var viewModel = (MainContentViewModel)DataContext;
+            if (viewModel.NavigationFrame != null && (DatabasePicker.IsDropDownOpen || DatabasePicker.IsKeyboardFocusWithin))
             {
-                ((MainContentViewModel)DataContext).DatabaseSelectionChangedCommand?.Execute(DatabasePicker.SelectedItem);
+                viewModel.DatabaseSelectionChangedCommand?.Execute(DatabasePicker.SelectedItem);
             }
         }
 

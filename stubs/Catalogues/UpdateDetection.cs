@@ -38,21 +38,21 @@ namespace Dial.Catalogues.UpdateDetection
         /// <summary>Compares the index's timestamp with the local database's.</summary>
         public bool? CheckForDatabaseUpdate()
         {
-            string index;
+            long timestamp;
             try
             {
                 using (var client = new WebClient())
                 {
                     client.Headers[HttpRequestHeader.UserAgent] = "CatalogueUpdateDetection/" + _productVersion;
-                    index = client.DownloadString(_databaseUpdateIndexUri);
+                    timestamp = long.Parse(client.DownloadString(_databaseUpdateIndexUri).Trim());
                 }
             }
             catch (Exception e)
             {
-                _logger.Error($"Can't fetch the update index {_databaseUpdateIndexUri}: {e.Message}");
+                _logger.Error($"Can't read the update index {_databaseUpdateIndexUri}: {e.Message}");
                 return null;
             }
-            return long.Parse(index.Trim()) > _metadataReader.GetTimestamp();
+            return timestamp > _metadataReader.GetTimestamp();
         }
     }
 

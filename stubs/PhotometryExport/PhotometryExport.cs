@@ -144,6 +144,8 @@ namespace Dial.PhotometryExport.Export
             var ies = new StringBuilder();
             ies.AppendLine("IESNA:LM-63-2002");
             ies.AppendLine("[TEST] " + photometry.ReportNumber);
+            ies.AppendLine("[TESTLAB] " + photometry.Company);
+            ies.AppendLine("[ISSUEDATE] " + photometry.Date);
             ies.AppendLine("[MANUFAC] " + photometry.Company);
             ies.AppendLine("[LUMCAT] " + photometry.LuminaireNumber);
             ies.AppendLine("[LUMINAIRE] " + photometry.LuminaireName);

@@ -18,6 +18,7 @@ namespace Dial.PhotometrySuite.Core.Public
         public string ReportNumber { get; set; }
         public string LuminaireName { get; set; }
         public string LuminaireNumber { get; set; }
+        public string Date { get; set; }
         public int Symmetry { get; set; }
         public double[] CAngles { get; set; }
         public double[] GammaAngles { get; set; }
@@ -91,6 +92,7 @@ namespace Dial.PhotometrySuite.Import
                 ReportNumber = lines[7],
                 LuminaireName = lines[8],
                 LuminaireNumber = lines[9],
+                Date = lines[11],
                 Symmetry = symmetry,
                 LuminousLength = Number(15),
                 LuminousWidth = Number(16),
