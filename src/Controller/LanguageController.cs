@@ -7,7 +7,7 @@ namespace Dial.PlugIns.Gold.Offline.Controller
     /// </summary>
     public class LanguageController
     {
-        public int LanguageId { get; }
+        public int LanguageId { get; private set; }
 
         public LanguageController()
         {

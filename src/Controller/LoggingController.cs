@@ -10,7 +10,7 @@ namespace Dial.PlugIns.Gold.Offline.Controller
     /// </summary>
     public class LoggingController
     {
-        public LoggerFactory Factory { get; }
+        public LoggerFactory Factory { get; private set; }
 
         public LoggingController()
         {

@@ -13,14 +13,18 @@ namespace Dial.PlugIns.Gold.Offline.Controller
     /// </summary>
     public class RegionController
     {
-        public List<string> Regions { get; }
+        public List<string> Regions { get; private set; }
 
         public string SelectedRegion { get; private set; }
 
-        /// <summary>Raised when a region is set without the picker, e.g. when the last one is restored.</summary>
+        /// <summary>
+        /// Raised when a region is set without the picker, e.g. when the last one is restored.
+        /// </summary>
         public event Action<string> SetSelectedRegion;
 
-        /// <summary>Raised when the picker chooses a region.</summary>
+        /// <summary>
+        /// Raised when the picker chooses a region.
+        /// </summary>
         public event Action RegionSelection;
 
         public RegionController(DatabaseAccess databaseAccess)

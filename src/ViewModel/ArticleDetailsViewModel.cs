@@ -22,13 +22,13 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         private readonly StatisticsController _statisticsController;
         private readonly Exporter _exporter;
 
-        public Article Article { get; }
+        public Article Article { get; private set; }
 
-        public Dictionary<string, string> Details { get; }
+        public Dictionary<string, string> Details { get; private set; }
 
-        public ImageGalleryViewModel ImageGallery { get; }
+        public ImageGalleryViewModel ImageGallery { get; private set; }
 
-        public Visibility ExportIesXmlVisibility { get; }
+        public Visibility ExportIesXmlVisibility { get; private set; }
 
         public ICommand ShowLdcCommand { get; set; }
         public ICommand SendToDialuxCommand { get; set; }

@@ -18,7 +18,9 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
     /// </summary>
     internal class FilterViewModel : ViewModelBase
     {
-        /// <summary>The value of each specification, as the data grid row gives it, and its unit.</summary>
+        /// <summary>
+        /// The value of each specification, as the data grid row gives it, and its unit.
+        /// </summary>
         private static readonly Dictionary<string, (Func<DataGridViewArticle, object> Value, string Unit)> Specifications = new Dictionary<string, (Func<DataGridViewArticle, object>, string)>
         {
             { Translations.MountingType, (a => a.MountingType, "") },
@@ -33,7 +35,9 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         private List<DataGridViewArticle> _rows;
         private Dictionary<string, List<FilterOption>> _filters;
 
-        /// <summary>The choosable values by specification name.</summary>
+        /// <summary>
+        /// The choosable values by specification name.
+        /// </summary>
         public Dictionary<string, List<FilterOption>> Filters
         {
             get { return _filters; }
@@ -142,9 +146,9 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         private readonly Action _selectionChanged;
         private bool _isSelected;
 
-        public object Value { get; }
+        public object Value { get; private set; }
 
-        public string Text { get; }
+        public string Text { get; private set; }
 
         public bool IsSelected
         {

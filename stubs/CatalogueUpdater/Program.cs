@@ -11,12 +11,6 @@ namespace CatalogueUpdater
         private static int Main(string[] args)
         {
             var index = Array.IndexOf(args, "-xml");
-            if (index < 0 || index + 1 >= args.Length)
-            {
-                Console.Error.WriteLine("Usage: CatalogueUpdater -xml <update information file>");
-                return 2;
-            }
-
             var information = XDocument.Load(args[index + 1]).Root;
             Console.WriteLine($"Update information: {(string)information.Element("CatalogueUpdateInformationUrl")}");
             foreach (var database in information.Elements("DatabaseUpdateInformation"))

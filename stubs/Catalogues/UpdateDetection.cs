@@ -23,15 +23,14 @@ namespace Dial.Catalogues.UpdateDetection
     {
         private readonly string _databaseUpdateIndexUri;
         private readonly IDatabaseMetadataReader _metadataReader;
-        private readonly string _productVersion;
         private readonly ILogger _logger;
 
         /// <param name="catalogueUpdateIndexUri">The program's own update index, which the stand-in does not read.</param>
+        /// <param name="productVersion">The program's version, which the stand-in does not send.</param>
         public UriBasedUpdateDetector(string databaseUpdateIndexUri, string catalogueUpdateIndexUri, IDatabaseMetadataReader metadataReader, string productVersion, ILogger logger)
         {
             _databaseUpdateIndexUri = databaseUpdateIndexUri;
             _metadataReader = metadataReader;
-            _productVersion = productVersion;
             _logger = logger;
         }
 
@@ -43,7 +42,6 @@ namespace Dial.Catalogues.UpdateDetection
             {
                 using (var client = new WebClient())
                 {
-                    client.Headers[HttpRequestHeader.UserAgent] = "CatalogueUpdateDetection/" + _productVersion;
                     timestamp = long.Parse(client.DownloadString(_databaseUpdateIndexUri).Trim());
                 }
             }

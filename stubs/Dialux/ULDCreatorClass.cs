@@ -21,8 +21,6 @@ namespace Dial.Dialux.LuminaireDataTools
             using (var stream = new MemoryStream(content))
             {
                 var root = XDocument.Load(stream).Root;
-                if (root.Name != "Luminaire")
-                    throw new InvalidDataException("Not a luminaire file.");
                 _name = string.Concat(((string)root.Attribute("Name") + "_" + (string)root.Attribute("Number"))
                     .Where(c => !Path.GetInvalidFileNameChars().Contains(c)));
             }

@@ -1,6 +1,5 @@
 // Stand-in for the maker's photometry export dialog (Dial.PhotometryExport.Gui): a WinForms
 // dialog for the file type, the target folder and the rotation of the C-planes.
-using System.IO;
 using System.Windows.Forms;
 using Dial.PhotometryExport.Model.Enumerations;
 
@@ -8,9 +7,8 @@ namespace Dial.PhotometryExport.Gui
 {
     public class PhotometryExportDialog : Form
     {
-        private static string _lastPath = "";
         private readonly ComboBox _fileType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Top };
-        private readonly TextBox _path = new TextBox { Dock = DockStyle.Top, Text = _lastPath };
+        private readonly TextBox _path = new TextBox { Dock = DockStyle.Top };
         private readonly ComboBox _rotation = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Top };
 
         public FileType GetExportFileTypes => (FileType)_fileType.SelectedItem;
@@ -59,13 +57,10 @@ namespace Dial.PhotometryExport.Gui
             Controls.Add(ok);
         }
 
-        /// <summary>True when OK was chosen with an existing folder.</summary>
+        /// <summary>True when OK was chosen.</summary>
         public new bool? ShowDialog()
         {
-            if (base.ShowDialog() != DialogResult.OK || !Directory.Exists(_path.Text))
-                return false;
-            _lastPath = _path.Text;
-            return true;
+            return base.ShowDialog() == DialogResult.OK;
         }
     }
 }

@@ -11,7 +11,6 @@ namespace Dial.PlugInComponents.Translations
         public static string UpdateAvailable => "Update available";
         public static string OneOrMoreUpdatesAvailable => "One or more catalogue updates are available. Update now?";
         public static string Update => "Update";
-        public static string Website => "Website";
         public static string AboutUs => "About us";
         public static string Search => "Search";
         public static string Reset => "Reset";

@@ -17,10 +17,7 @@ namespace Structure
         public enum CacheStrategy { LeastRecentlyUsed }
 
         private readonly string _dbFilePath;
-        private readonly object _lock = new object();
         private XElement _root;
-        private LruCache<int, Article> _articleCache;
-        private LruCache<string, File> _itemCache;
 
         public bool UseCatalogueCache { get; set; }
         public int ArticleCacheLimit { get; set; }
@@ -37,21 +34,12 @@ namespace Structure
 
         public void OpenDBConnection()
         {
-            lock (_lock)
-            {
-                _root = XDocument.Load(_dbFilePath).Root;
-                // Both caches keep the least recently used entries, the only strategy there is.
-                _articleCache = new LruCache<int, Article>(ArticleCacheLimit);
-                _itemCache = new LruCache<string, File>(ItemCacheLimit);
-            }
+            _root = XDocument.Load(_dbFilePath).Root;
         }
 
         public void CloseDBConnection()
         {
-            lock (_lock)
-            {
-                _root = null;
-            }
+            _root = null;
         }
 
         public object GetDatabaseStatus(string name, bool useCache)
@@ -67,13 +55,13 @@ namespace Structure
         /// <summary>Throws when the file or its reduced image is missing, unless nullIfMissing.</summary>
         public File GetReducedImageFile(int nodeId, bool useCache, bool nullIfMissing)
         {
-            return LoadFile(nodeId, "Reduced", useCache, nullIfMissing);
+            return LoadFile(nodeId, "Reduced", nullIfMissing);
         }
 
         /// <summary>Throws when the file is missing, unless nullIfMissing.</summary>
         public File GetFile(int nodeId, bool useCache, bool nullIfMissing)
         {
-            return LoadFile(nodeId, "Path", useCache, nullIfMissing);
+            return LoadFile(nodeId, "Path", nullIfMissing);
         }
 
         public List<ManufacturerInfo> GetManufacturerInfoList(bool useCache)
@@ -84,19 +72,13 @@ namespace Structure
                 .ToList();
         }
 
-        /// <summary>The full luminaire of an article, kept in the article cache when UseCatalogueCache is set.</summary>
+        /// <summary>The full luminaire of an article.</summary>
         public Article GetLuminaireUsingFileCache(int nodeId, int languageId)
         {
-            lock (_lock)
-            {
-                if (UseCatalogueCache && _articleCache.TryGet(nodeId, out var cached))
-                    return cached;
-            }
-
             var element = Root.Elements("Article").FirstOrDefault(a => (int)a.Attribute("Id") == nodeId)
                 ?? throw new KeyNotFoundException($"No article {nodeId} in {_dbFilePath}");
             var ldc = (int?)element.Attribute("Ldc") ?? 0;
-            var article = new Article
+            return new Article
             {
                 Name = (string)element.Attribute("Name"),
                 Number = (string)element.Attribute("Number"),
@@ -112,26 +94,12 @@ namespace Structure
                     Photometry = GetFile((int?)l.Attribute("Ldt") ?? ldc, true, true)
                 }).ToList()
             };
-
-            lock (_lock)
-            {
-                if (UseCatalogueCache)
-                    _articleCache.Add(nodeId, article);
-            }
-            return article;
         }
 
         private XElement Root => _root ?? throw new InvalidOperationException("The database connection is not open.");
 
-        private File LoadFile(int nodeId, string pathAttribute, bool useCache, bool nullIfMissing)
+        private File LoadFile(int nodeId, string pathAttribute, bool nullIfMissing)
         {
-            var key = pathAttribute + nodeId;
-            lock (_lock)
-            {
-                if (useCache && _itemCache.TryGet(key, out var cached))
-                    return cached;
-            }
-
             var relativePath = (string)Root.Elements("File").FirstOrDefault(f => (int)f.Attribute("Id") == nodeId)?.Attribute(pathAttribute);
             if (relativePath == null)
             {
@@ -140,53 +108,11 @@ namespace Structure
                 throw new FileNotFoundException($"No file {nodeId} ({pathAttribute}) in {_dbFilePath}");
             }
 
-            var file = new File
+            return new File
             {
                 Name = Path.GetFileName(relativePath),
                 BinaryContent = System.IO.File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(_dbFilePath), relativePath))
             };
-            lock (_lock)
-            {
-                if (useCache)
-                    _itemCache.Add(key, file);
-            }
-            return file;
-        }
-
-        /// <summary>Keeps at most limit entries, dropping the one used longest ago.</summary>
-        private class LruCache<TKey, TValue>
-        {
-            private readonly int _limit;
-            private readonly LinkedList<KeyValuePair<TKey, TValue>> _order = new LinkedList<KeyValuePair<TKey, TValue>>();
-            private readonly Dictionary<TKey, LinkedListNode<KeyValuePair<TKey, TValue>>> _nodes = new Dictionary<TKey, LinkedListNode<KeyValuePair<TKey, TValue>>>();
-
-            public LruCache(int limit)
-            {
-                _limit = limit;
-            }
-
-            public bool TryGet(TKey key, out TValue value)
-            {
-                value = default(TValue);
-                if (!_nodes.TryGetValue(key, out var node))
-                    return false;
-                _order.Remove(node);
-                _order.AddFirst(node);
-                value = node.Value.Value;
-                return true;
-            }
-
-            public void Add(TKey key, TValue value)
-            {
-                if (_nodes.TryGetValue(key, out var old))
-                    _order.Remove(old);
-                _nodes[key] = _order.AddFirst(new KeyValuePair<TKey, TValue>(key, value));
-                while (_order.Count > _limit)
-                {
-                    _nodes.Remove(_order.Last.Value.Key);
-                    _order.RemoveLast();
-                }
-            }
         }
     }
 }
