@@ -64,6 +64,15 @@ namespace Dial.PlugIns.Gold.Offline.Tests
         }
 
         [Fact]
+        public void ADatabaseWhoseSearchTableCantBeReadStillLetsTheOthersFinishLoading()
+        {
+            System.IO.File.Delete(_b.SearchTablePath);
+
+            Assert.Equal(1, TestCatalogues.Load("a", _a, _b));
+            Assert.Equal(new[] { "Alpha", "Alpha" }, DatabaseAccess.Articles.Select(a => a.Name));
+        }
+
+        [Fact]
         public void GetArticlesMatchesTheLabelWhenThereIsOne()
         {
             TestCatalogues.Load("a", _a, _b);

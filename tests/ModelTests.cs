@@ -39,6 +39,7 @@ namespace Dial.PlugIns.Gold.Offline.Tests
             Assert.Equal(3000, new DataGridViewArticle(Article(1, 1, Equipment(2, "3000"), Equipment(1, "4000"))).Cct);
             Assert.Equal(0, new DataGridViewArticle(Article(1, 1, Equipment(0, "warm"))).Cct);
             Assert.Equal(0, new DataGridViewArticle(Article(1, 1, Equipment(0))).Cct);
+            Assert.Equal(0, new DataGridViewArticle(Article(1, 1, Equipment(1, "3000"), Equipment(0))).Cct);
         }
 
         [Fact]

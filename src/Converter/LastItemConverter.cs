@@ -17,11 +17,10 @@ namespace Dial.PlugIns.Gold.Offline.Converter
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
             // values are expected as [ItemsControl, ContentPresenter, int index]. An index of 0,
-            // or anything else, yields UnsetValue.
-            if (values != null && values.Length == 3 && values[2] is int itemIndex && itemIndex > 0)
+            // or any value of another type or still unset, yields UnsetValue.
+            if (values != null && values.Length == 3 && values[0] is ItemsControl itemsControl
+                && values[1] is ContentPresenter container && values[2] is int itemIndex && itemIndex > 0)
             {
-                var itemsControl = values[0] as ItemsControl;
-                var container = values[1] as ContentPresenter;
                 var item = container.DataContext;
                 
                 // For example, index 3 compares Items[2] with the container's data item.

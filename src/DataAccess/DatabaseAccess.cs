@@ -235,9 +235,10 @@ namespace Dial.PlugIns.Gold.Offline.DataAccess
             }
             catch (Exception e)
             {
-                // A failure here is only logged. That database then never reaches LoadProducts,
-                // the loaded count stays below _nrDatabases, and ArticlesRead is not raised.
+                // The database is counted as loaded without articles, so the others still raise
+                // ArticlesRead.
                 _logger.Error(e, "Can't generate article structure.");
+                LoadProducts(new ArticleStructureGenerator(searchTablePath));
             }
         }
 
@@ -247,6 +248,7 @@ namespace Dial.PlugIns.Gold.Offline.DataAccess
         /// <param name="articleStructureGenerator"></param>
         private void LoadProducts(ArticleStructureGenerator articleStructureGenerator)
         {
+            var nrLoadedDatabases = 0;
             // A named mutex is system-wide. It makes merges from the parallel loaders happen one
             // at a time, and it is also shared with any process that uses the same name.
             using (var mutex = new Mutex(false, "LoadProducts"))
@@ -261,7 +263,7 @@ namespace Dial.PlugIns.Gold.Offline.DataAccess
                     MergeGroups(articleStructureGenerator.Groups);                    
                     // The counter goes up only after all three merges succeed. A database whose
                     // merge throws is never counted.
-                    _nrLoadedDatabases++;
+                    nrLoadedDatabases = ++_nrLoadedDatabases;
                 }
                 catch (Exception e)
                 {
@@ -276,9 +278,9 @@ namespace Dial.PlugIns.Gold.Offline.DataAccess
                 }
             }
 
-            // With two databases, the second successful call sees 2 == 2. Correction and the event
-            // then run once, over the merged list.
-            if (_nrLoadedDatabases == _nrDatabases)
+            // With two databases, only the call that counted the second sees 2 == 2. Correction and
+            // the event then run once, over the merged list.
+            if (nrLoadedDatabases == _nrDatabases)
             {
                 var dataCorrector = new DataCorrector();
                 dataCorrector.CorrectArticleInfos(Articles);

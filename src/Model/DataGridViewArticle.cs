@@ -42,11 +42,11 @@ namespace Dial.PlugIns.Gold.Offline.Model
 
         private void GetCct(Article article)
         {
-            // Cct stays 0 when the first equipment has no lamps or the colour temperature is not a
-            // positive integer.
+            // Cct stays 0 when the first or the SortNo 0 equipment has no lamps or the colour
+            // temperature is not a positive integer.
             if (article?.Equipments?.FirstOrDefault()?.Lamps?.Any() == true)
             {
-                if (int.TryParse(GetDefaultEquipmentLamp(article).ColorTemperature, out var cct) && cct > 0)
+                if (int.TryParse(GetDefaultEquipmentLamp(article)?.ColorTemperature, out var cct) && cct > 0)
                 {
                     Cct = cct;
                 }
@@ -56,10 +56,10 @@ namespace Dial.PlugIns.Gold.Offline.Model
         private Lamp GetDefaultEquipmentLamp(Article article)
         {
             // The SortNo 0 equipment is preferred. The check above covered only the first
-            // equipment's lamps, so this one also needs at least one lamp.
+            // equipment's lamps, so this one gives null when it has none.
             if (article.Equipments.Any(e => e.SortNo == 0))
             {
-                return article.Equipments.First(e => e.SortNo == 0).Lamps.First();
+                return article.Equipments.First(e => e.SortNo == 0).Lamps.FirstOrDefault();
             }
             return article.Equipments.First().Lamps.First();
         }

@@ -37,7 +37,7 @@ namespace Dial.PlugIns.Gold.Offline.Properties {
         internal static ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    ResourceManager temp = new ResourceManager("Dial.PlugIns.Standard.Offline.Properties.Resources", typeof(Resources).Assembly);
+                    ResourceManager temp = new ResourceManager("Dial.PlugIns.Gold.Offline.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

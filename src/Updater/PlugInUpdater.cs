@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using Dial.Catalogues.UpdateDetection;
@@ -142,7 +141,7 @@ namespace Dial.PlugIns.Gold.Offline.Updater
 
             var updateXmlBuilder = new UpdateXmlBuilder(new UpdateInformation
             {
-                CatalogueExecutablePath = Assembly.GetExecutingAssembly().Location,
+                CatalogueExecutablePath = Application.ExecutablePath,
                 CatalogueStartupArguments = startupArguments,
                 CatalogueUpdateInformationUrl = catalogueUpdateInformationUrl,
                 DatabaseUpdateInformation = databaseUpdateInformation,

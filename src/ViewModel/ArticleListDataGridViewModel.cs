@@ -52,12 +52,19 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         /// <summary>
         /// The raw list is stored before the await, so GetArticleStructureArticles returns the new
         /// list even while rows are still being built on the thread pool. The first row is selected
-        /// only when the list is not empty.
+        /// only when the list is not empty. Rows of a list that a newer one has replaced meanwhile
+        /// are dropped.
         /// </summary>
         public override async void ShowArticles(List<Article> articles)
         {
             _articleStructureArticles = articles;
-            Articles = await Task.Run(() => articles.Select(article => new DataGridViewArticle(article)).ToList());
+            var rows = await Task.Run(() => articles.Select(article => new DataGridViewArticle(article)).ToList());
+            if (_articleStructureArticles != articles)
+            {
+                return;
+            }
+
+            Articles = rows;
 
             if (Articles.Any())
             {

@@ -63,8 +63,15 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         {
             _articleStructureArticles = articles;
             // Conversion runs off the UI thread. The assignment after the await runs back on the
-            // calling context, so the property change is raised there.
-            Articles = await Task.Run(() => articles.Select(article => new ExtendedResultListArticle(_articleConverter.ConvertArticle(article), article)).ToList());
+            // calling context, so the property change is raised there. Tiles of a list that a
+            // newer one has replaced meanwhile are dropped.
+            var tiles = await Task.Run(() => articles.Select(article => new ExtendedResultListArticle(_articleConverter.ConvertArticle(article), article)).ToList());
+            if (_articleStructureArticles != articles)
+            {
+                return;
+            }
+
+            Articles = tiles;
 
             if (Articles.Any())
             {

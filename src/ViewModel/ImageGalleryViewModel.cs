@@ -110,6 +110,8 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
             // The thumbnail strip shows only when at least one extra picture exists. A main
             // picture on its own gets no strip.
             ThumbnailVisibility = pictures.Any() ? Visibility.Visible : Visibility.Collapsed;
+            // Slots that get no picture below stay collapsed.
+            Picture2Visibility = Picture3Visibility = Picture4Visibility = Visibility.Collapsed;
 
             LoadSecondPicture(pictures);
             LoadThirdPicture(pictures);
@@ -125,6 +127,7 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         {
             if (pictures.Count > 0)
             {
+                _picture2Id = pictures[0];
                 Picture2 = LoadPicture(pictures[0]);
                 Picture2Visibility = Visibility.Visible;
             }
@@ -134,6 +137,7 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         {
             if (pictures.Count > 1)
             {
+                _picture3Id = pictures[1];
                 Picture3 = LoadPicture(pictures[1]);
                 Picture3Visibility = Visibility.Visible;
             }
@@ -143,6 +147,7 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         {
             if (pictures.Count > 2)
             {
+                _picture4Id = pictures[2];
                 Picture4 = LoadPicture(pictures[2]);
                 Picture4Visibility = Visibility.Visible;
             }

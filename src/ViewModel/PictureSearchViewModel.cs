@@ -193,9 +193,11 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
             }
             if (_regionController.SelectedRegion != Translations.Region)
             {
-                // Assumes every entry of UsedInArticles is an Article; the explicit cast throws
-                // otherwise.
-                groupElements = groupElements.Where(e => e.UsedInArticles.Any(a => ((Article)a).Regions.Any(r => r.Name.Equals(_regionController.SelectedRegion)))).ToList();
+                // An element stays only with an article that is in the region and also belongs to
+                // the chosen level-1 item. Assumes every entry of UsedInArticles is an Article; the
+                // explicit cast throws otherwise.
+                groupElements = groupElements.Where(e => e.UsedInArticles.Any(a => ((Article)a).Regions.Any(r => r.Name.Equals(_regionController.SelectedRegion))
+                    && a.Groups[_level1GroupKey].Elements.Any(g => g.Value.Name.Equals(_selectedItemLevel1)))).ToList();
             }
             // GroupElementHasArticles reads _selectedItemLevel1, so that field must be assigned
             // first, as it is at the top of this method.
