@@ -243,7 +243,7 @@ namespace Dial.PlugIns.Gold.Offline.Export
                                 .GetLuminaireUsingFileCache(article.NodeId, _databaseAccess.LanguageId);
 
                             // Set filename and modify it
-                            string destFileName = DeletePermittedCharactersFromFilename(article.Name + "_" + article.Number + ".uld");
+                            string destFileName = DeleteForbiddenCharactersFromFilename(article.Name + "_" + article.Number + ".uld");
                             // The name is built only from the article's name and number, so
                             // articles whose stripped name and number match produce the same path.
                             string destPath = Path.Combine(exportPath, destFileName);
@@ -283,7 +283,7 @@ namespace Dial.PlugIns.Gold.Offline.Export
         /// + "_" + "7:2" + ".uld" becomes "AB1_72.uld". Control characters are not removed. An
         /// empty name and number still give "_.uld".
         /// </summary>
-        private string DeletePermittedCharactersFromFilename(string filename)
+        private string DeleteForbiddenCharactersFromFilename(string filename)
         {
             filename = filename.Replace("<", "");
             filename = filename.Replace(">", "");

@@ -68,8 +68,8 @@ namespace Dial.PlugIns.Gold.Offline.Export
                             var dba = _databaseAccess.GetDba(article.Database.Label);
                             var pdfCreator = new PdfCreator(dba, manufacturerInfo, _logger);
                             var luminaire = dba.GetLuminaireUsingFileCache(article.NodeId, _databaseAccess.LanguageId).Clone() as Structure.Article;
-                            var destinationPath = DeletePermittedCharactersFromFilename(article.Name + "_" + article.Number + ".pdf");
-                            path = Path.Combine(dialog.SelectedPath, destinationPath);
+                            var destinationFileName = DeleteForbiddenCharactersFromFilename(article.Name + "_" + article.Number + ".pdf");
+                            path = Path.Combine(dialog.SelectedPath, destinationFileName);
 
                             // Both flags come only from the configuration, so they are the same
                             // for every article. Each one is true when the group's display name is
@@ -127,7 +127,7 @@ namespace Dial.PlugIns.Gold.Offline.Export
         /// Keep this in step with the copy in Exporter so that ULD and PDF names strip the same
         /// characters.
         /// </summary>
-        private string DeletePermittedCharactersFromFilename(string filename)
+        private string DeleteForbiddenCharactersFromFilename(string filename)
         {
             filename = filename.Replace("<", "");
             filename = filename.Replace(">", "");

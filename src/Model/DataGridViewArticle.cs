@@ -37,10 +37,10 @@ namespace Dial.PlugIns.Gold.Offline.Model
                 Efficacy = System.Math.Round(article.Flux / article.Power, 1).ToString(CultureInfo.InvariantCulture);
             }
 
-            GetCct(article);
+            SetCct(article);
         }
 
-        private void GetCct(Article article)
+        private void SetCct(Article article)
         {
             // Cct stays 0 when the first or the SortNo 0 equipment has no lamps or the colour
             // temperature is not a positive integer.

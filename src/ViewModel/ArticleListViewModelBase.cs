@@ -124,7 +124,7 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         {
             if (value is Article article)
             {
-                SendToDIalux(article);
+                SendToDialux(article);
                 return;
             }
 
@@ -147,7 +147,7 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
                                                               && a.Database.Label.Equals(articleIdentifier.DatabaseLabel))
                         : _databaseAccess.Articles.First(a => a.NodeId == articleIdentifier.ArticleId);
 
-                        SendToDIalux(dbArticle);
+                        SendToDialux(dbArticle);
                     }
                 }
             }
@@ -156,7 +156,7 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
         /// <summary>
         /// Statistics are recorded per article, right after each send.
         /// </summary>
-        private void SendToDIalux(Article article)
+        private void SendToDialux(Article article)
         {
             _databaseAccess.SendToDialux(article);
            _statisticsController.SendStatisticEntry(PlugInAction.SendToDIALUX, article);

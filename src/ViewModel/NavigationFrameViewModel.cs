@@ -35,7 +35,7 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
 
         private string _searchText;
 
-        #region Propery
+        #region Properties
 
         public ObservableCollection<NavigationFrameModel> ViewModels
         {
