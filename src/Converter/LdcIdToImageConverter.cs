@@ -50,7 +50,6 @@ namespace Dial.PlugIns.Gold.Offline.Converter
             try
             {
                 IPolarLdcChart ldcChart;
-                byte[] ldcBytes;
                 // The stream is disposed once parsing is done. The chart works from the parsed
                 // result.
                 using (var ms = new MemoryStream(_databaseAccess.GetDba(article.Database.Label).GetFile(ldcId, true, false).BinaryContent))
@@ -59,7 +58,7 @@ namespace Dial.PlugIns.Gold.Offline.Converter
                     var polarSetting = GetSettings(resolution, details);
                     ldcChart = PhotometrySuite.Charts.Module.Charts.CreatePolarLdcChart(parser.Parse(ms, false), polarSetting);
                 }
-                ldcBytes = _gfxFactory.SaveToByteArray(ldcChart.Create(GfxFormat.Png));
+                var ldcBytes = _gfxFactory.SaveToByteArray(ldcChart.Create(GfxFormat.Png));
                 return (ImageSource)_converter.ConvertFrom(ldcBytes);
             }
             catch (Exception)

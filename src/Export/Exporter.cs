@@ -164,8 +164,6 @@ namespace Dial.PlugIns.Gold.Offline.Export
 
             using (new WaitCursor())
             {
-                string exportPath;
-
                 // The placeholder pattern is passed unchanged to ExportIESTM33s for every article.
                 var dialogFilenameSearchPattern = "<Article_Name> <Article_Number> <Lamp_Name>";
                 VistaFolderBrowserDialog dialog = new VistaFolderBrowserDialog();
@@ -176,7 +174,7 @@ namespace Dial.PlugIns.Gold.Offline.Export
 
                 try
                 {
-                    exportPath = dialog.SelectedPath;
+                    var exportPath = dialog.SelectedPath;
                     foreach (var article in articles)
                     {
                         var dba = _databaseAccess.GetDba(article.Database.Label);
@@ -221,8 +219,6 @@ namespace Dial.PlugIns.Gold.Offline.Export
         {
             using (new WaitCursor())
             {
-                string exportPath;
-
                 VistaFolderBrowserDialog dialog = new VistaFolderBrowserDialog();
                 dialog.SelectedPath = Properties.Settings.Default.ExportPathUlds;
                 if (dialog.ShowDialog() == false)
@@ -230,7 +226,7 @@ namespace Dial.PlugIns.Gold.Offline.Export
 
                 try
                 {
-                    exportPath = dialog.SelectedPath;
+                    var exportPath = dialog.SelectedPath;
                     if (_demoMode)
                     {
                         ExportDemoUld(dialog.SelectedPath);

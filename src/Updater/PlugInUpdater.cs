@@ -51,7 +51,7 @@ namespace Dial.PlugIns.Gold.Offline.Updater
 
                 // Each search table opens its Catalogue.dxb here on the calling thread. If one
                 // cannot be opened, the catch below logs the error and no check starts.
-                var updateDetectors = new List<IUpdateDetector>(_searchTablePaths.Select(x => GetUriBasedUpdateDetector(x, catalogueUpdateIndex)).ToList());
+                var updateDetectors = new List<IUpdateDetector>(_searchTablePaths.Select(x => GetUriBasedUpdateDetector(x, catalogueUpdateIndex)));
 
                 // add null check for first start of the update process - needed to display the hint that a catalogue update is available
                 var nullReferenceUpdateDetector = new UriBasedUpdateDetector(_nullDatabaseUpdateIndexUri, catalogueUpdateIndex, new NullMetadataReader(), Application.ProductVersion, _logger);

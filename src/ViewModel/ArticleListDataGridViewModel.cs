@@ -86,8 +86,7 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
 
         private void ArticleDoubleClicked()
         {
-            var selectedObject = SelectedItem;
-            if (selectedObject is DataGridViewArticle selectedArticle)
+            if (SelectedItem is DataGridViewArticle selectedArticle)
             {
                 // The label narrows the match to one database when the same NodeId can exist in
                 // several. Without a label, the first article with that id wins. First throws when

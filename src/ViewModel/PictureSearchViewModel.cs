@@ -154,12 +154,12 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
 
         private void LoadLevel1Items()
         {
-            IEnumerable<PictureSearchItem> tmp;
+            IEnumerable<PictureSearchItem> items;
             // When the selected region equals the Translations.Region text, no region filter
             // applies. First throws if no region has the selected name.
             if (_regionController.SelectedRegion != Translations.Region)
             {
-                tmp = _databaseAccess.Regions.First(r => r.Name.Equals(_regionController.SelectedRegion)).UsedInArticles
+                items = _databaseAccess.Regions.First(r => r.Name.Equals(_regionController.SelectedRegion)).UsedInArticles
                     .SelectMany(a => a.Groups[_level1GroupKey].Elements.Values)
                     .Distinct()
                     .OrderBy(e => e.SortNo).ThenBy(e => e.Name)
@@ -167,11 +167,11 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
             }
             else
             {
-                tmp = _databaseAccess.Groups[_level1GroupKey].Elements
+                items = _databaseAccess.Groups[_level1GroupKey].Elements
                 .OrderBy(e => e.SortNo).ThenBy(e => e.Name)
                 .Select(e => new PictureSearchItem(e));
             }
-            Elements = tmp.ToList();
+            Elements = items.ToList();
             _level = 1;
         }
 
@@ -223,7 +223,7 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
                 }
                 
             }
-            Elements = elements.ToList();
+            Elements = elements;
             _level = 2;
         }
 
@@ -417,11 +417,11 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
             string cct = string.Empty;
             // Lamps whose colour temperature is not an integer are skipped. For example, 3000,
             // 4000 and 3000 give "3000 - 4000 K". With no usable value the line stays empty.
-            var colorTemperatures = products.SelectMany(a => a.Lamps.Where(l => Int32.TryParse(l.ColorTemperature, out int _)).Select(l => System.Convert.ToInt32(l.ColorTemperature))).Distinct().ToList();
+            var colorTemperatures = products.SelectMany(a => a.Lamps.Where(l => Int32.TryParse(l.ColorTemperature, out int _)).Select(l => Convert.ToInt32(l.ColorTemperature))).Distinct().ToList();
             if (colorTemperatures.Any())
             {
-                int tmpMin = colorTemperatures.Min(); int tmpMax = colorTemperatures.Max();
-                cct = tmpMin == tmpMax ? $"{tmpMin} K" : $"{tmpMin} - {tmpMax} K";
+                int minCct = colorTemperatures.Min(); int maxCct = colorTemperatures.Max();
+                cct = minCct == maxCct ? $"{minCct} K" : $"{minCct} - {maxCct} K";
             }
 
             string info = string.IsNullOrWhiteSpace(groupElement.DescriptionText) ? "" : "\r\n\r\n" + groupElement.DescriptionText;
@@ -483,7 +483,7 @@ namespace Dial.PlugIns.Gold.Offline.ViewModel
                 // stops a task that has not started yet.
                 Task.Factory.StartNew(() =>
                 {
-                    System.Threading.Thread.Sleep(1000);
+                    Thread.Sleep(1000);
                     if (cancellationToken.IsCancellationRequested)
                     {
                         return;
